@@ -33,9 +33,9 @@ namespace HS_Home_Budget
         /// </summary>
         public static string ConnectionString = string.Format("Data Source = {0};Version=3;", FullPath + ";Password=" + DB_Password + ";");
         /// <summary>
-        /// The existence of the file alone decides between creating and reading. If an earlier run
-        /// left a file but failed before the DB_Version table was made, the read branch throws, and
-        /// the catch shows the message.
+        /// A missing or empty file means creating, any other file reading. The tables and rows are
+        /// made in one transaction, so a first run that fails partway leaves an empty file, which
+        /// the next run creates again.
         /// </summary>
         public static void CreateSQLite()
         {
@@ -45,16 +45,13 @@ namespace HS_Home_Budget
                 // exist before Open.
                 if (!Directory.Exists(Location))
                 { Directory.CreateDirectory(Location); }
-                if (!File.Exists(FullPath))
+                if (!File.Exists(FullPath) || new FileInfo(FullPath).Length == 0)
                 {
                     using (var cnn = new SQLiteConnection(ConnectionString))
                     {
                         // Opening a path that does not exist creates an empty database file there.
                         cnn.Open();
-                        // Sets the key on the still-empty file so the tables created next are
-                        // written encrypted. Later opens must pass the same password through
-                        // ConnectionString.
-                        cnn.ChangePassword(DB_Password);
+                        SQLiteTransaction tr = cnn.BeginTransaction();
                         string strCreateTable = "CREATE TABLE Settings (" +
                              "ID INTEGER PRIMARY KEY AUTOINCREMENT, Set1 TEXT);";
                         using (SQLiteCommand cmd = new SQLiteCommand(strCreateTable, cnn))
@@ -130,8 +127,7 @@ namespace HS_Home_Budget
                             cmd.Parameters.Add(new SQLiteParameter("@QueryText", "CREATE INDEX idx_lastname ON Persons (LastName);"));
                             cmd.ExecuteNonQuery();
                         }
-                        // Created after the seed rows, so a failure during seeding leaves a file
-                        // that has no version table.
+                        // Created after the seed rows, in the same transaction as they are.
                         string strCreateQueriesTableVersion = "CREATE TABLE DB_Version (" +
                              "ID INTEGER PRIMARY KEY AUTOINCREMENT, DBVersion INTEGER);";
                         using (SQLiteCommand cmd = new SQLiteCommand(strCreateQueriesTableVersion, cnn))
@@ -146,6 +142,11 @@ namespace HS_Home_Budget
                             cmd.Parameters.Add(new SQLiteParameter("@DBVersion", "1"));
                             cmd.ExecuteNonQuery();
                         }
+                        tr.Commit();
+                        // The password in ConnectionString already writes the tables encrypted. This
+                        // sets the key only once they are in, since it writes the file at once.
+                        // Later opens must pass the same password through ConnectionString.
+                        cnn.ChangePassword(DB_Password);
                     }
                 }
                 else

@@ -73,8 +73,8 @@ namespace HS_Home_Budget.Tests
         public void FailureIsShownAndNotThrown()
         {
             Directory.CreateDirectory(CreateDB.DBFolder);
-            File.WriteAllBytes(CreateDB.FullPath, new byte[0]);
-            Assert.Contains("DB_Version", Run());
+            File.WriteAllText(CreateDB.FullPath, "This file is no store.");
+            Assert.Contains("not a database", Run());
         }
     }
 }

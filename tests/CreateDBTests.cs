@@ -40,7 +40,7 @@ namespace HS_Home_Budget.Tests
             Assert.Equal("", Run());
 
             byte[] head = new byte[16];
-            using (var file = File.OpenRead(CreateDB.FullPath)) { file.Read(head, 0, 16); }
+            using (var file = File.OpenRead(CreateDB.FullPath)) { file.Read(head, 0, head.Length); }
             Assert.NotEqual("SQLite format 3\0", Encoding.ASCII.GetString(head));
 
             var names = new List<string>();
